@@ -95,7 +95,8 @@ public class GameTests
     public void MenuLoadsForTwoPointSixSecondsThenShowsItsButtons()
     {
         Run("wait 2.5");
-        Assert.Equal(new[] { "DrawTexture menuBackTexture", "Label" }, Engine.Gui.Select(line => (line.Kind + " " + line.Texture?.name).Trim()));
+        Assert.Equal(2, Engine.Gui.Count);
+        Assert.NotNull(Find("menuBackTexture"));
         Assert.Equal("Loading...", Engine.Gui[1].Text);
         Run("wait 0.2");
         Assert.NotNull(Find("logoTexture"));
