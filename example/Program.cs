@@ -100,8 +100,12 @@ public static class Program
         }
         foreach (GameObject gameObject in Engine.Objects)
         {
+            if (gameObject.GetComponents(typeof(Collider)).Length == 0)
+            {
+                continue;
+            }
             Vector3 point = Camera.main.WorldToScreenPoint(gameObject.transform.position);
-            if (gameObject.GetComponents(typeof(Collider)).Length > 0 && point.z > 0)
+            if (point.z > 0)
             {
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "   {0} at {1:0} {2:0}", gameObject.name, point.x, Screen.height - point.y));
             }
@@ -115,13 +119,13 @@ public static class Program
         MenuScript menu = camera.AddComponent<MenuScript>();
         menu.menuBackTexture = Named<Texture>("menuBackTexture");
         menu.logoTexture = Named<Texture>("logoTexture");
-        menu.buttonTextures = Named<Texture>("buttonTextures", 4);
-        menu.ballPictures = Named<Texture>("ballPictures", 6);
+        menu.buttonTextures = Many(Named<Texture>, "buttonTextures", 4);
+        menu.ballPictures = Many(Named<Texture>, "ballPictures", 6);
         menu.tickTexture = Named<Texture>("tickTexture");
         menu.facebookTexture = Named<Texture>("facebookTexture");
         menu.twitterTexture = Named<Texture>("twitterTexture");
-        menu.buttonStyles = Styles("buttonStyles", 4);
-        menu.rateStyles = Styles("rateStyles", 3);
+        menu.buttonStyles = Many(Style, "buttonStyles", 4);
+        menu.rateStyles = Many(Style, "rateStyles", 3);
         menu.ballPictureStyle = Style("ballPictureStyle");
         menu.menuBackStyle = Style("menuBackStyle");
         menu.loadingStyle = Style("loadingStyle");
@@ -138,10 +142,10 @@ public static class Program
         AudioSource music = camera.AddComponent<AudioSource>();
         music.clip = Named<AudioClip>("music");
         GameScript game = camera.AddComponent<GameScript>();
-        game.skyBoxes = Named<Material>("skyBoxes", 3);
-        game.aimTextures = Named<Texture>("aimTextures", 51);
-        game.ballTextures = Named<Texture>("ballTextures", 6);
-        game.gameOverTextures = Named<Texture>("gameOverTextures", 20);
+        game.skyBoxes = Many(Named<Material>, "skyBoxes", 3);
+        game.aimTextures = Many(Named<Texture>, "aimTextures", 51);
+        game.ballTextures = Many(Named<Texture>, "ballTextures", 6);
+        game.gameOverTextures = Many(Named<Texture>, "gameOverTextures", 20);
         game.ballTexture = Named<Texture>("ballTexture");
         game.distanceLabelStyle = Style("distanceLabelStyle");
         game.ballCountStyle = Style("ballCountStyle");
@@ -185,29 +189,22 @@ public static class Program
         return placeholder;
     }
 
-    static T[] Named<T>(string name, int count) where T : UnityEngine.Object, new()
-    {
-        T[] placeholders = new T[count];
-        for (int i = 0; i < count; i++)
-        {
-            placeholders[i] = Named<T>(name + "[" + i + "]");
-        }
-        return placeholders;
-    }
-
     static GUIStyle Style(string name)
     {
         return new GUIStyle { name = name };
     }
 
-    static GUIStyle[] Styles(string name, int count)
+    /// <summary>
+    /// An array field's entries, named after the field and their index.
+    /// </summary>
+    static T[] Many<T>(Func<string, T> make, string name, int count)
     {
-        GUIStyle[] styles = new GUIStyle[count];
+        T[] entries = new T[count];
         for (int i = 0; i < count; i++)
         {
-            styles[i] = Style(name + "[" + i + "]");
+            entries[i] = make(name + "[" + i + "]");
         }
-        return styles;
+        return entries;
     }
 
     /// <summary>
