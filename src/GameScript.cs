@@ -410,14 +410,16 @@ public class GameScript : MonoBehaviour
 
     /// <summary>
     /// Picks random angles until the point at the current radius around the hoop falls inside the
-    /// court rectangle. If no point on that circle fits, the loop never ends, so radius has to stay
-    /// small enough.
+    /// court rectangle. Past the court's corners no whole degree on that circle fits: after 3600
+    /// draws with no spot, ten a degree, radius steps back 0.5 m, so the spot stays on the farthest
+    /// circle that has one.
     /// </summary>
     public virtual void SpawnExactMeters()
     {
         float x = 0f;
         float y = 0f;
         float angle = 0f;
+        int tries = 0;
         // Meters back to world units: 5 m gives about 4.66 units.
         radiusInMeters = radius / 12.425f * 11.5833f;
         while (true)
@@ -430,6 +432,13 @@ public class GameScript : MonoBehaviour
             if (!(x < 72) && !(x > 85) && !(y > -2) && !(y < -14.7f))
             {
                 break;
+            }
+
+            tries++;
+            if (tries % 3600 == 0)
+            {
+                radius -= 0.5f;
+                radiusInMeters = radius / 12.425f * 11.5833f;
             }
         }
 

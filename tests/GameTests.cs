@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -295,6 +296,25 @@ public class GameTests
         Assert.Single(log, line => line == "Play basketAudio");
         Assert.Equal("x4", Shown("x"));
         Assert.Equal("5.50 m", Shown("5."));
+    }
+
+    // A spawn loop that never ends would hang the frames: the timeout makes it a failure.
+    [Fact(Timeout = 20000)]
+    public async Task FiveBallsSpotStopsAtTheFarthestCircleOnTheCourt()
+    {
+        Play(1);
+        await Task.Run(() =>
+        {
+            while (Shown("16.00 m") == null)
+            {
+                ShootAt(25);
+                Run("wait 4.1");
+            }
+            ShootAt(25);
+            Run("wait 4.1");
+        });
+        Assert.Equal(23, log.Count(line => line == "Play basketAudio"));
+        Assert.Equal("16.00 m", Shown("16."));
     }
 
     [Fact]
