@@ -17,7 +17,7 @@ public class GameScript : MonoBehaviour
     public Texture[] aimTextures;
     private bool countingUp;
     private int aimCount;
-    private float aimSpeed;
+    private float aimInterval;
     private float screenWidth;
     private float screenHeight;
     private float aimHeight;
@@ -34,7 +34,7 @@ public class GameScript : MonoBehaviour
     public GUIStyle distanceLabelStyle;
     private int gameMode;
     private float radius;
-    private float radiusInMeters;
+    private float radiusInUnits;
     private int ballCount;
     public Texture ballTexture;
     private float ballWidth;
@@ -65,7 +65,7 @@ public class GameScript : MonoBehaviour
     private float gameOverWidth;
     private float gameOverX;
     private float gameOverY;
-    private int k;
+    private int gameOverFrame;
     public AudioClip basketAudio;
     public Transform showAd;
     private int adCounter;
@@ -84,10 +84,10 @@ public class GameScript : MonoBehaviour
         screenWidth = Screen.width;
         screenHeight = Screen.height;
         aimHeight = screenWidth * 0.1171875f;
-        var x = GetComponents(typeof(AudioSource));
+        var audioSources = GetComponents(typeof(AudioSource));
         // The second AudioSource on this object is treated as the music; the first, reached
         // through audio, plays the basket sound.
-        music = (AudioSource)x[1];
+        music = (AudioSource)audioSources[1];
 
         RenderSettings.skybox = skyBoxes[Random.Range(0, skyBoxes.Length)];
         followBall = false;
@@ -96,7 +96,7 @@ public class GameScript : MonoBehaviour
         radius = 5;
         ballCount = 5;
         score = 0;
-        k = 0;
+        gameOverFrame = 0;
         ballMaterial.mainTexture = ballTextures[PlayerPrefs.GetInt("selected_ball", 0)];
         cameraTarget = GameObject.FindGameObjectWithTag("target").transform;
         ball = GameObject.FindGameObjectWithTag("ball").transform;
@@ -233,7 +233,7 @@ public class GameScript : MonoBehaviour
         distanceInMeters = ballToBasketDistance * 12.425f / 11.5833f;
         // The meter ticks faster for longer shots: 10 units gives a step every 0.01 s, so a full 0
         // to 50 sweep takes 0.5 s.
-        aimSpeed = 0.1f / ballToBasketDistance;
+        aimInterval = 0.1f / ballToBasketDistance;
         Camera.main.transform.position = ball.position;
         Camera.main.transform.LookAt(cameraTarget);
         // Backs the camera 1.5 units behind the ball along the line to the hoop and then raises it
@@ -280,7 +280,7 @@ public class GameScript : MonoBehaviour
         // Cancelling first keeps Count from running twice after a respawn, which would make the
         // meter move at double speed.
         CancelInvoke("Count");
-        InvokeRepeating("Count", 0, aimSpeed);
+        InvokeRepeating("Count", 0, aimInterval);
         readyToShoot = true;
     }
 
@@ -380,7 +380,7 @@ public class GameScript : MonoBehaviour
 
         if (gameOver)
         {
-            GUI.DrawTexture(new Rect(gameOverX, gameOverY, gameOverWidth, gameOverWidth), gameOverTextures[k]);
+            GUI.DrawTexture(new Rect(gameOverX, gameOverY, gameOverWidth, gameOverWidth), gameOverTextures[gameOverFrame]);
         }
     }
 
@@ -417,19 +417,19 @@ public class GameScript : MonoBehaviour
     public virtual void SpawnExactMeters()
     {
         float x = 0f;
-        float y = 0f;
+        float z = 0f;
         float angle = 0f;
         int tries = 0;
         // Meters back to world units: 5 m gives about 4.66 units.
-        radiusInMeters = radius / 12.425f * 11.5833f;
+        radiusInUnits = radius / 12.425f * 11.5833f;
         while (true)
         {
             angle = Random.Range(0, 360) * 3.1415927f / 180;
-            x = ballTarget.position.x + Mathf.Cos(angle) * radiusInMeters;
-            y = ballTarget.position.z + Mathf.Sin(angle) * radiusInMeters;
+            x = ballTarget.position.x + Mathf.Cos(angle) * radiusInUnits;
+            z = ballTarget.position.z + Mathf.Sin(angle) * radiusInUnits;
             // These bounds match the random ranges in SpawnBallRandomPlace, except z goes down to
             // -14.7 here.
-            if (!(x < 72) && !(x > 85) && !(y > -2) && !(y < -14.7f))
+            if (!(x < 72) && !(x > 85) && !(z > -2) && !(z < -14.7f))
             {
                 break;
             }
@@ -438,7 +438,7 @@ public class GameScript : MonoBehaviour
             if (tries % 3600 == 0)
             {
                 radius -= 0.5f;
-                radiusInMeters = radius / 12.425f * 11.5833f;
+                radiusInUnits = radius / 12.425f * 11.5833f;
             }
         }
 
@@ -449,7 +449,7 @@ public class GameScript : MonoBehaviour
         Vector3 positionX = ball.position;
         positionX.x = spawnX;
         ball.position = positionX;
-        var spawnZ = y;
+        var spawnZ = z;
         Vector3 positionZ = ball.position;
         positionZ.z = spawnZ;
         ball.position = positionZ;
@@ -503,9 +503,9 @@ public class GameScript : MonoBehaviour
     /// Turns the signed aim error into a z offset with a matching sign. Errors of -2..2 give no
     /// offset, and from 5 to 25 each step adds 0.1.
     /// </summary>
-    public virtual float ReturnAimOffset(int x)
+    public virtual float ReturnAimOffset(int aimError)
     {
-        int distance = Mathf.Abs(x);
+        int distance = Mathf.Abs(aimError);
         float offset;
         switch (distance)
         {
@@ -535,7 +535,7 @@ public class GameScript : MonoBehaviour
             default: offset = 0f; break;
         }
 
-        return x >= 0 ? offset : -offset;
+        return aimError >= 0 ? offset : -offset;
     }
 
     public virtual IEnumerator ShowPlusOne()
@@ -557,9 +557,9 @@ public class GameScript : MonoBehaviour
     /// </summary>
     public virtual void AnimateGameOver()
     {
-        if (k < 19)
+        if (gameOverFrame < 19)
         {
-            k++;
+            gameOverFrame++;
         }
     }
 }
