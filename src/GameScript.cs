@@ -157,9 +157,8 @@ public class GameScript : MonoBehaviour
                 {
                     // aimCount runs 0..50, so subtracting 25 centres it: 25 is a perfect aim, and
                     // 0 or 50 moves the target 3 units along z in either direction.
-                    var aimedZ = cameraTarget.position.z + ReturnAimOffset(aimCount - 25);
                     Vector3 targetPosition = cameraTarget.position;
-                    targetPosition.z = aimedZ;
+                    targetPosition.z += ReturnAimOffset(aimCount - 25);
                     cameraTarget.position = targetPosition;
                     // Gravity is off while the ball waits at its spawn point and is switched on
                     // only here, so the ball hangs still until the shot.
@@ -167,13 +166,11 @@ public class GameScript : MonoBehaviour
                     // Velocity is aimed at cameraTarget after it was shifted by the aim offset, so
                     // a mistimed tap lands short or long on z rather than missing sideways.
                     ball.rigidbody.velocity = BallisticVel(cameraTarget, shootAngle);
-                    int spinY = Random.Range(5, 10);
-                    int spinX = Random.Range(5, 10);
                     Vector3 spinAroundY = ball.rigidbody.angularVelocity;
-                    spinAroundY.y = spinY;
+                    spinAroundY.y = Random.Range(5, 10);
                     ball.rigidbody.angularVelocity = spinAroundY;
                     Vector3 spinAroundX = ball.rigidbody.angularVelocity;
-                    spinAroundX.x = spinX;
+                    spinAroundX.x = Random.Range(5, 10);
                     ball.rigidbody.angularVelocity = spinAroundX;
                     followTo = new Vector3(Camera.main.transform.position.x - 2, Camera.main.transform.position.y + 2, Camera.main.transform.position.z);
                     followBall = true;
@@ -203,9 +200,8 @@ public class GameScript : MonoBehaviour
             // within 0.3 units still falls cleanly through.
             ball.transform.position = ballTarget.transform.position;
             ball.rigidbody.velocity = Vector3.zero;
-            int dropSpeed = -2;
             Vector3 dropVelocity = ball.rigidbody.velocity;
-            dropVelocity.y = dropSpeed;
+            dropVelocity.y = -2;
             ball.rigidbody.velocity = dropVelocity;
             enteredTarget = true;
             audio.clip = basketAudio;
@@ -239,9 +235,8 @@ public class GameScript : MonoBehaviour
         // Backs the camera 1.5 units behind the ball along the line to the hoop and then raises it
         // 0.5, so the ball stays in view.
         Camera.main.transform.position = Camera.main.transform.position - camera.transform.forward * 1.5f;
-        float cameraY = Camera.main.transform.position.y + 0.5f;
         Vector3 cameraPosition = Camera.main.transform.position;
-        cameraPosition.y = cameraY;
+        cameraPosition.y += 0.5f;
         Camera.main.transform.position = cameraPosition;
         enteredTarget = false;
         // The three bands use the 3D distance, but the band is chosen by the 2D distance in
@@ -259,22 +254,19 @@ public class GameScript : MonoBehaviour
             shootAngle = 60 - Vector3.Distance(cameraTarget.position, ball.position) * 2.2f;
         }
 
-        int rotationX = Random.Range(0, 360);
-        int rotationY = Random.Range(0, 360);
-        int rotationZ = Random.Range(0, 360);
         Quaternion rotation = ball.transform.rotation;
         Vector3 eulerX = rotation.eulerAngles;
-        eulerX.x = rotationX;
+        eulerX.x = Random.Range(0, 360);
         rotation.eulerAngles = eulerX;
         ball.transform.rotation = rotation;
         rotation = ball.transform.rotation;
         Vector3 eulerY = rotation.eulerAngles;
-        eulerY.y = rotationY;
+        eulerY.y = Random.Range(0, 360);
         rotation.eulerAngles = eulerY;
         ball.transform.rotation = rotation;
         rotation = ball.transform.rotation;
         Vector3 eulerZ = rotation.eulerAngles;
-        eulerZ.z = rotationZ;
+        eulerZ.z = Random.Range(0, 360);
         rotation.eulerAngles = eulerZ;
         ball.transform.rotation = rotation;
         // Cancelling first keeps Count from running twice after a respawn, which would make the
@@ -392,17 +384,14 @@ public class GameScript : MonoBehaviour
         ball.rigidbody.useGravity = false;
         ball.rigidbody.velocity = Vector3.zero;
         ball.rigidbody.angularVelocity = Vector3.zero;
-        var spawnX = Random.Range(72, 85);
         Vector3 positionX = ball.position;
-        positionX.x = spawnX;
+        positionX.x = Random.Range(72, 85);
         ball.position = positionX;
-        var spawnZ = Random.Range(-14.5f, -2);
         Vector3 positionZ = ball.position;
-        positionZ.z = spawnZ;
+        positionZ.z = Random.Range(-14.5f, -2);
         ball.position = positionZ;
-        var spawnY = 1.195424f;
         Vector3 positionY = ball.position;
-        positionY.y = spawnY;
+        positionY.y = 1.195424f;
         ball.position = positionY;
         cameraTarget.position = ballTarget.position;
         AlignCamera();
@@ -445,17 +434,14 @@ public class GameScript : MonoBehaviour
         ball.rigidbody.useGravity = false;
         ball.rigidbody.velocity = Vector3.zero;
         ball.rigidbody.angularVelocity = Vector3.zero;
-        var spawnX = x;
         Vector3 positionX = ball.position;
-        positionX.x = spawnX;
+        positionX.x = x;
         ball.position = positionX;
-        var spawnZ = z;
         Vector3 positionZ = ball.position;
-        positionZ.z = spawnZ;
+        positionZ.z = z;
         ball.position = positionZ;
-        var spawnY = 1.195424f;
         Vector3 positionY = ball.position;
-        positionY.y = spawnY;
+        positionY.y = 1.195424f;
         ball.position = positionY;
         cameraTarget.position = ballTarget.position;
         AlignCamera();

@@ -54,8 +54,8 @@ public class MenuScript : MonoBehaviour
 
 	public virtual void Start()
 	{
-		screenWidth = (float)Screen.width;
-		screenHeight = (float)Screen.height;
+		screenWidth = Screen.width;
+		screenHeight = Screen.height;
 		loading = true;
 		logoHeight = screenWidth * 0.5f;
 		logoY = screenHeight * 0.12f;
@@ -146,8 +146,7 @@ public class MenuScript : MonoBehaviour
 			{
 				if (GUI.Button(new Rect(buttonX, buttonY + (i * buttonHeight * 1.2f), buttonWidth, buttonHeight), string.Empty, buttonStyles[i]))
 				{
-					int switchValue = i;
-					switch (switchValue)
+					switch (i)
 					{
 					case 0:
 						this.audio.Play();
