@@ -200,19 +200,19 @@ public class MenuScript : MonoBehaviour
 			GUI.skin.horizontalScrollbar.fixedHeight = screenWidth * 0.05f;
 			GUI.skin.horizontalScrollbarThumb.fixedHeight = screenWidth * 0.05f;
 			scrollPosition = GUI.BeginScrollView(new Rect(0f, scrollY, screenWidth, scrollHeight), scrollPosition, new Rect(0f, scrollY, scrollAreaWidth, scrollHeight * 0.85f));
-			for (int i2 = 0; i2 < ballPictures.Length; i2++)
+			for (int i = 0; i < ballPictures.Length; i++)
 			{
 				// Each item starts one gap in from the left and steps by picture width plus gap
 				// (1.1 picture widths), matching the strip width above.
-				if (GUI.Button(new Rect((ballPictureWidth * 0.1f) + (i2 * ballPictureWidth * 1.1f), itemY, ballPictureWidth, ballPictureWidth), ballPictures[i2], ballPictureStyle))
+				if (GUI.Button(new Rect((ballPictureWidth * 0.1f) + (i * ballPictureWidth * 1.1f), itemY, ballPictureWidth, ballPictureWidth), ballPictures[i], ballPictureStyle))
 				{
-					PlayerPrefs.SetInt("selected_ball", i2);
+					PlayerPrefs.SetInt("selected_ball", i);
 				}
 				// The tick is drawn from the stored preference, so a choice made this frame shows
 				// at once. With nothing stored, ball 0 counts as selected.
-				if (PlayerPrefs.GetInt("selected_ball", 0) == i2)
+				if (PlayerPrefs.GetInt("selected_ball", 0) == i)
 				{
-					GUI.DrawTexture(new Rect((ballPictureWidth * 0.1f) + (i2 * ballPictureWidth * 1.1f), itemY, tickWidth, tickWidth), tickTexture);
+					GUI.DrawTexture(new Rect((ballPictureWidth * 0.1f) + (i * ballPictureWidth * 1.1f), itemY, tickWidth, tickWidth), tickTexture);
 				}
 			}
 			GUI.EndScrollView();
