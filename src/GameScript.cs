@@ -287,8 +287,7 @@ public class GameScript : MonoBehaviour
         float h = dir.y;
         dir.y = 0;
         float dist = dir.magnitude;
-        // 0.017453292 is π/180, which turns degrees into radians.
-        float a = angle * 0.017453292f;
+        float a = angle * Mathf.Deg2Rad;
         dir.y = dist * Mathf.Tan(a);
         dist += h / Mathf.Tan(a);
         var speed = Mathf.Sqrt(dist * Physics.gravity.magnitude / Mathf.Sin(2 * a));
@@ -413,7 +412,7 @@ public class GameScript : MonoBehaviour
         radiusInUnits = radius / 12.425f * 11.5833f;
         while (true)
         {
-            angle = Random.Range(0, 360) * 3.1415927f / 180;
+            angle = Random.Range(0, 360) * Mathf.PI / 180;
             x = ballTarget.position.x + Mathf.Cos(angle) * radiusInUnits;
             z = ballTarget.position.z + Mathf.Sin(angle) * radiusInUnits;
             // These bounds match the random ranges in SpawnBallRandomPlace, except z goes down to

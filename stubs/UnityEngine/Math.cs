@@ -153,6 +153,9 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float PI = MathF.PI;
+        public const float Deg2Rad = PI / 180;
+
         public static int Abs(int value)
         {
             return Math.Abs(value);
