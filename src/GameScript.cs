@@ -179,14 +179,14 @@ public class GameScript : MonoBehaviour
                     readyToShoot = false;
                     if (gameMode == 0)
                     {
-                        StartCoroutine_Auto(SpawnBallRandomPlace());
+                        StartCoroutine(SpawnBallRandomPlace());
                     }
                     else if (gameMode == 1)
                     {
                         // The ball is spent at the moment of the shot; ShowPlusOne adds it back
                         // two seconds after a basket, so a made shot costs nothing.
                         ballCount--;
-                        StartCoroutine_Auto(SpawnPlusMeters());
+                        StartCoroutine(SpawnPlusMeters());
                     }
                 }
             }
@@ -209,7 +209,7 @@ public class GameScript : MonoBehaviour
             // Score adds ten points per meter, rounded to the two decimals shown on screen: 7.25 m
             // adds 72 after the int cast.
             score = (int)(score + UnityScript.Lang.UnityBuiltins.parseFloat(distanceInMeters.ToString("F2")) * 10);
-            StartCoroutine_Auto(ShowPlusOne());
+            StartCoroutine(ShowPlusOne());
             Instantiate(particles, particles.position, particles.rotation);
         }
 
@@ -476,7 +476,7 @@ public class GameScript : MonoBehaviour
             }
 
             InvokeRepeating("AnimateGameOver", 0, 0.1f);
-            StartCoroutine_Auto(GoToMenu());
+            StartCoroutine(GoToMenu());
         }
         else
         {

@@ -153,11 +153,6 @@ namespace UnityEngine
             Engine.StartRoutine(this, routine);
         }
 
-        public void StartCoroutine_Auto(IEnumerator routine)
-        {
-            Engine.StartRoutine(this, routine);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.AddInvoke(this, methodName, time, repeatRate);
