@@ -253,8 +253,4 @@ public class MenuScript : MonoBehaviour
 		yield return new WaitForSeconds(2.6f);
 		loading = false;
 	}
-
-	public virtual void Main()
-	{
-	}
 }
